@@ -31,9 +31,9 @@ public class GUIController : MonoBehaviour {
 
         for (int i = 0; i < 16; i++)
         {
-            // Happy sprites are named with a "00" prefix and sad ones with "000", so both sets
-            // come out as four-digit names only up to number 9.
-            happy[i] = Resources.Load<Sprite>("characters/happy/00" + (i + 1));
+            // Both sets are named with a "000" prefix, so they come out as four-digit names only
+            // up to number 9.
+            happy[i] = Resources.Load<Sprite>("characters/happy/000" + (i + 1));
             sad[i]   = Resources.Load<Sprite>("characters/sad/000" + (i + 1));
         }
     }
