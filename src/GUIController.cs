@@ -74,9 +74,9 @@ public class GUIController : MonoBehaviour {
             if (MainController.mParty == MainController.Party.PML)
             {
                 // Fail messages start at line 16 of each text file, after the win messages;
-                // failCounter grows by one per game over and is never reset here, so the file
-                // needs a line for every failure shown.
-                failText.text = pml[failCounter + 16];
+                // failCounter grows by one per game over and is never reset here, so the messages
+                // repeat after 16.
+                failText.text = pml[failCounter % 16 + 16];
                 // The int overload of Random.Range excludes its maximum, so (0, 7) picks sprites 0
                 // to 6 and (8, 15) picks 8 to 14.
                 loser.sprite = sad[UnityEngine.Random.Range(0, 7)];
@@ -84,7 +84,7 @@ public class GUIController : MonoBehaviour {
             }
             else if (MainController.mParty == MainController.Party.PTI)
             {
-                failText.text = pti[failCounter + 16];
+                failText.text = pti[failCounter % 16 + 16];
                 winner.sprite = happy[UnityEngine.Random.Range(0, 7)];
                 loser.sprite = sad[UnityEngine.Random.Range(8, 15)];
             }
@@ -99,21 +99,21 @@ public class GUIController : MonoBehaviour {
 
             if (MainController.mParty == MainController.Party.PML)
             {
-                // Win messages are read from line 0 onward, one per level completed, using
-                // winCounter.
-                winText.text = pml[0 + winCounter];
+                // Win messages are lines 0 to 15, one per level completed, using winCounter.
+                winText.text = pml[0 + winCounter % 16];
                 winner.sprite = happy[UnityEngine.Random.Range(0, 7)];
                 loser.sprite = sad[UnityEngine.Random.Range(8, 15)];
             }
             else if (MainController.mParty == MainController.Party.PTI)
             {
-                winText.text = pti[0 + winCounter];
+                winText.text = pti[0 + winCounter % 16];
                 loser.sprite = sad[UnityEngine.Random.Range(0, 7)];
                 winner.sprite = happy[UnityEngine.Random.Range(8, 15)];
             }
             winCounter++;
-            // Progress is saved only below level 24, so clearing the last level adds no unlock.
-            if (MainController.mLevel < 24)
+            // Progress is saved only when the furthest level reached is cleared below level 24, so
+            // replays and the last level add no unlock.
+            if (MainController.mLevel < 24 && MainController.mLevel == PlayerPrefs.GetInt(MainController.LEVELS, 0))
             {
                 PlayerPrefs.SetInt(MainController.LEVELS, PlayerPrefs.GetInt(MainController.LEVELS, 0) + 1);
                 int lvl = MainController.mLevel + 1;

@@ -61,11 +61,11 @@ public class LevelTests
     {
         MainController.mParty = party;
         GUIController gui = Level();
-        for (int i = 0; i < 2; i++)
+        for (int i = 0; i < 17; i++)
         {
             Outcome(gui, GUIController.GameState.OVER);
             Assert.True(gui.OverMenu.activeSelf);
-            Assert.Equal(Lines(file)[16 + i], gui.failText.text);
+            Assert.Equal(Lines(file)[16 + i % 16], gui.failText.text);
             AssertFace(gui.OverMenu, 1, "happy", winner);
             AssertFace(gui.OverMenu, 2, "sad", loser);
             gui.Restart(1);
@@ -78,6 +78,7 @@ public class LevelTests
     public void LevelClearShowsThePartysMessageAndSavesTheProgress(MainController.Party party, string file, int winner, int loser)
     {
         MainController.mParty = party;
+        PlayerPrefs.SetInt(MainController.LEVELS, 3);
         GUIController gui = Level();
         void Clear(int level, int line, int levels, int modes)
         {
@@ -91,9 +92,10 @@ public class LevelTests
             Assert.Equal(modes, PlayerPrefs.GetInt(MainController.MODE, 0));
             gui.Next();
         }
-        Clear(3, 0, 1, 0);
-        Clear(4, 1, 2, 1);
-        Clear(24, 2, 2, 1);
+        Clear(3, 0, 4, 0);
+        Clear(4, 1, 5, 1);
+        Clear(4, 2, 5, 1);
+        Clear(24, 3, 5, 1);
     }
 
     [Fact]
