@@ -40,11 +40,9 @@ public class GUIController : MonoBehaviour {
 
     void Load(string path)
     {
-        TextAsset t_file = Resources.Load ("pml") as TextAsset;
-        pml = t_file.text.Split('\n');
+        pml = Resources.Load<TextAsset>("pml").text.Split('\n');
 
-        TextAsset t_file2 = Resources.Load ("pti") as TextAsset;
-        pti = t_file2.text.Split('\n');
+        pti = Resources.Load<TextAsset>("pti").text.Split('\n');
     }
 
     void Update()
